@@ -1,6 +1,5 @@
 using System;
 using BelbeVo.Models;
-using BelbeVo.View.MasterModal;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -2,11 +2,9 @@ using Plugin.Connectivity;
 using System;
 using System.Threading.Tasks;
 using BelbeVo.Models;
-using BelbeVo.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XF.Material.Forms.Models;
 using XF.Material.Forms.UI.Dialogs;
 
 namespace BelbeVo.View

@@ -13,7 +13,6 @@ using XF.Material.Forms.UI.Dialogs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
-using BelbeVo.Services;
 using Xamarin.Essentials;
 
 namespace BelbeVo.View

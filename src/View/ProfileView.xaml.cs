@@ -74,7 +74,7 @@ namespace BelbeVo.View
                 Vibrate();
                 await MaterialDialog.Instance.AlertAsync(message: $"Server Unreachable",
                                           title: "Error",
-                                          actionButtonText: "Try-Again");
+                                          acceptButtonText: "Try-Again");
             }
         }
 

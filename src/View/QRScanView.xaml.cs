@@ -60,7 +60,7 @@ namespace BelbeVo.View
                             TitleTextColor = Color.White,
                             MessageTextColor = Color.FromHex("#DEFFFFFF"),
                         };
-                        input = await MaterialDialog.Instance.InputAsync(title: "PIN Required", message: "To continue, please enter PIN to verify from SOLSATEC", text: null, placeholder: "Enter PIN", confirmingText: "Submit", dismissiveText: "Cancel", configuration: configpin);
+                        input = await MaterialDialog.Instance.InputAsync(title: "PIN Required", message: "To continue, please enter PIN to verify from SOLSATEC", inputText: null, inputPlaceholder: "Enter PIN", confirmingText: "Submit", dismissiveText: "Cancel", configuration: configpin);
                         
                         // Only a minimum length is checked, so a PIN longer than 15 characters
                         // also passes. Any character is allowed, because the Telephone input type
