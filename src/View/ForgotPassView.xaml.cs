@@ -150,7 +150,7 @@ namespace BelbeVo.View
                                     "Enter your Anser",
                                     "Submit", "Cancel", configuration);
 
-                                var result = await _genericRepository.ConfirmSecretAnswerIndividual(Settings.Username, response.output, answer);
+                                var result = await _genericRepository.ConfirmSecretAnswerIndividual(Settings.Email, response.output, answer);
                                 if (result == "1")
                                 {
                                     await Navigation.PushAsync(new PasswordView(_IsAdmin));
