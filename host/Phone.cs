@@ -113,7 +113,7 @@ namespace BelbeVo.Host
             var page = Top;
             Enable(page);
             var text = new StringBuilder();
-            text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ==");
+            text.AppendLine($"== {(string.IsNullOrEmpty(page.Title) ? (page is PopupPage ? "popup" : page.GetType().Name) : page.Title)} ==");
             _actions.Clear();
             Render(page, text, _actions);
             if (ScanditService.BarcodePicker.IsScanning)

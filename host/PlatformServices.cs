@@ -140,7 +140,7 @@ namespace BelbeVo.Host
 
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException();
+            return new AppStore();
         }
 
         public void OpenUriAction(Uri uri)
@@ -192,6 +192,32 @@ namespace BelbeVo.Host
             {
             }
         }
+    }
+
+    /// <summary>
+    /// The app's own storage (Xamarin.Forms keeps its image cache there): a folder in temp.
+    /// </summary>
+    class AppStore : IIsolatedStorageFile
+    {
+        readonly string _root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "BelbeVo.Host")).FullName;
+
+        string Full(string path) => Path.Combine(_root, path);
+
+        public Task CreateDirectoryAsync(string path)
+        {
+            Directory.CreateDirectory(Full(path));
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     class SystemResources : ISystemResourcesProvider

@@ -46,13 +46,21 @@ namespace Rg.Plugins.Popup.Services
 
         public IReadOnlyList<PopupPage> PopupStack => _stack;
 
+        /// <summary>
+        /// Like the real plug-in, the page is added on the main thread's next turn, not at the call.
+        /// </summary>
         public Task PushAsync(PopupPage page, bool animate = true)
         {
-            // Parented to the app's main page, so a popup's Navigation reaches the app's stack.
-            page.Parent = Application.Current?.MainPage;
-            _stack.Add(page);
-            page.SendAppearing();
-            return Task.CompletedTask;
+            var pushed = new TaskCompletionSource<bool>();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                // Parented to the app's main page, so a popup's Navigation reaches the app's stack.
+                page.Parent = Application.Current?.MainPage;
+                _stack.Add(page);
+                page.SendAppearing();
+                pushed.SetResult(true);
+            });
+            return pushed.Task;
         }
 
         public Task PopAsync(bool animate = true)
