@@ -61,6 +61,7 @@ namespace SolsatecApi
         const string Denied = "Authorization has been denied for this request.";
         const string Expired = "Your session has expired, please sign in again";
         const string NotCertificate = "The QR code is not a valid SOLSATEC certificate";
+        const string InvalidPin = "Invalid PIN, please check the PIN and try again";
 
         public static WebApplication Create(string[] args)
         {
@@ -87,7 +88,7 @@ namespace SolsatecApi
             {
                 if (pin == null || !data.Pins.Contains(pin.Trim()))
                 {
-                    return "Invalid PIN, please check the PIN and try again";
+                    return InvalidPin;
                 }
                 return pinUse.GetOrAdd(pin.Trim(), candidate.Number) == candidate.Number ? null : "This PIN has already been used for another candidate";
             }
@@ -104,9 +105,9 @@ namespace SolsatecApi
             string Missing(ResultRequest r) => $"No result found for candidate {r.CandidateNo} in that exam type and year";
             object Reply(string valid, string output) => new { valid, output };
 
-            app.MapPost("/token", (HttpRequest request) =>
+            app.MapPost("/token", async (HttpRequest request) =>
             {
-                var form = request.Form;
+                var form = await request.ReadFormAsync();
                 if (form["grant_type"] != "password" || form["username"] != data.Client.Username || form["password"] != data.Client.Password)
                 {
                     return Results.BadRequest(new { error = "invalid_grant", error_description = "The user name or password is incorrect." });
@@ -171,7 +172,7 @@ namespace SolsatecApi
             {
                 if (r.PIN == null || !data.Pins.Contains(r.PIN.Trim()))
                 {
-                    return Results.Text(PinRefusal(r.PIN, null));
+                    return Results.Text(InvalidPin);
                 }
                 var candidate = Candidate(r);
                 if (candidate == null)

@@ -20,7 +20,7 @@ namespace Syncfusion.SfDataGrid.XForms
         Both
     }
 
-    public class GridColumn : BindableObject
+    public class GridColumn
     {
         public string HeaderText { get; set; }
         public string MappingName { get; set; }
