@@ -61,7 +61,6 @@ namespace BelbeVo.Host
                 PopupNavigation.Instance.RemovePageAsync(popup);
             }
             App = new App();
-            Enable(App.MainPage);
             App.SendStart();
             Settle();
         }
@@ -179,7 +178,7 @@ namespace BelbeVo.Host
             {
                 ((IButtonController)button).SendClicked();
             }
-            else if (name == "tap" && element is Xamarin.Forms.View view && !(element is Entry) && !(element is SfComboBox))
+            else if (name == "tap" && element is Xamarin.Forms.View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
                 foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
                 {
