@@ -63,7 +63,7 @@ namespace BelbeVo.Repository
                     }
                     catch(Exception ex)
                     {
-                        throw ex.InnerException;
+                        throw;
                     }
                 }
                 catch (Exception ex)
@@ -130,7 +130,7 @@ namespace BelbeVo.Repository
                     }
                     catch (Exception ex)
                     {
-                        throw ex.InnerException;
+                        throw;
                     }
                 }
                 catch (Exception ex)
@@ -196,17 +196,17 @@ namespace BelbeVo.Repository
                     }
                     catch (Exception ex)
                     {
-                        throw ex.InnerException;
+                        throw;
                     }
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
             {
-                throw ex.InnerException;
+                throw;
             }
         }
 
@@ -245,17 +245,17 @@ namespace BelbeVo.Repository
                     }
                     catch (Exception ex)
                     {
-                        throw ex.InnerException;
+                        throw;
                     }
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
             {
-                throw ex.InnerException;
+                throw;
             }
         }
 
@@ -292,7 +292,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -332,7 +332,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -420,7 +420,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -462,7 +462,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -500,7 +500,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -601,7 +601,7 @@ namespace BelbeVo.Repository
             }
             catch (Exception ex)
             {
-                throw ex.InnerException;
+                throw;
             }
         }
 
@@ -637,7 +637,7 @@ namespace BelbeVo.Repository
             {
               
                 HttpClient httpclient = new HttpClient();
-                string SolsatecMobileApiUrl = Models.Base.SolsatecMobileApiUrl + "api/examdetails/GetSecretQuestionInstitution/" + usernameEmail;
+                string SolsatecMobileApiUrl = Models.Base.SolsatecMobileApiUrl + "api/examdetails/GetSecretQuestionInstitution/" + Uri.EscapeDataString(usernameEmail);
 
                 var retryPolicy = Policy
          .Handle<WebException>(ex => true)
@@ -754,7 +754,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -803,7 +803,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -854,7 +854,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
@@ -903,7 +903,7 @@ namespace BelbeVo.Repository
                 }
                 catch (Exception ex)
                 {
-                    throw ex.InnerException;
+                    throw;
                 }
             }
             catch (Exception ex)
