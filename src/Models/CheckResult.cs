@@ -85,7 +85,7 @@ namespace BelbeVo.Models
                 }
                 else if(CandidateInformation.Length < 3)
                 {
-                    return new string[] { CandidateInformation[0], CandidateInformation[1] };
+                    return new string[] { CandidateInformation[0], CandidateInformation.Length > 1 ? CandidateInformation[1] : "" };
                 }
                 else
                 {
