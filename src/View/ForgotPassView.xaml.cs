@@ -36,7 +36,7 @@ namespace BelbeVo.View
         }
 
         /// <summary>
-        /// Each exit path vibrates first and then shows a snackbar or alert, so failures always
+        /// Each failure path vibrates first and then shows a snackbar or alert, so failures always
         /// give both a haptic and a visible signal. Any exception in this handler, including one
         /// thrown by a repository call, is reported as "Server Unreachable".
         /// </summary>
@@ -87,11 +87,14 @@ namespace BelbeVo.View
                                 };
                                 
                                 // The question text from output becomes the dialog message. If the
-                                // user cancels, answer is whatever InputAsync returns, and it is
-                                // still sent for checking.
+                                // user cancels, InputAsync returns null and nothing is sent.
                                 var answer = await MaterialDialog.Instance.InputAsync("Confirm Secret Question", response.output, null,
                                     "Enter your Answer",
                                     "Submit", "Cancel", configuration);
+                                if (answer == null)
+                                {
+                                    return;
+                                }
 
                                 // The question text is sent back together with the answer. A
                                 // result of "1" means the answer matched, and any other string is
@@ -149,6 +152,10 @@ namespace BelbeVo.View
                                 var answer = await MaterialDialog.Instance.InputAsync("Confirm Secret Question", response.output, null,
                                     "Enter your Anser",
                                     "Submit", "Cancel", configuration);
+                                if (answer == null)
+                                {
+                                    return;
+                                }
 
                                 var result = await _genericRepository.ConfirmSecretAnswerIndividual(Settings.Email, response.output, answer);
                                 if (result == "1")

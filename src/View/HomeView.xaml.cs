@@ -354,9 +354,9 @@ namespace BelbeVo.View
                         settings.CameraPositionPreference = CameraPosition.WorldFacing;
                         settings.EnableSymbology(Symbology.Qr, true);
 
-                        // Each tap adds another DidScan subscription. It is removed only from
-                        // inside OnDidScan, so repeated taps before a scan can make one scan
-                        // trigger the handler several times.
+                        // A subscription left by an earlier tap is removed first, so repeated
+                        // taps before a scan still run the handler once for one scan.
+                        ScanditService.BarcodePicker.DidScan -= OnDidScan;
                         ScanditService.BarcodePicker.DidScan += OnDidScan;
 
                         await ScanditService.BarcodePicker.ApplySettingsAsync(settings);
@@ -394,7 +394,7 @@ namespace BelbeVo.View
             // used when several are recognized at once.
             message = session.NewlyRecognizedCodes.First().Data;
 
-            using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+            using (await Device.InvokeOnMainThreadAsync(() => MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait...")))
             {
 
                 // DidScan is raised off the UI thread, so dialogs and navigation are marshalled to
@@ -402,38 +402,45 @@ namespace BelbeVo.View
                 // dialog closes and StopScanning runs before the API call finishes.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-
-                    if (message != string.Empty)
+                    try
                     {
-                        //call api
-
-                        //if it has a candidate number then proceed to show the result else show error
-                        var getResult = await _genericRepository.scanitem(message, inputpin, getPhone.id, GoOnline);
-
-                        // A result without a candidate number is treated as a failed verification,
-                        // and the server's ErrorMsg is shown.
-                        if (getResult.candidateNumber == null)
+                        if (message != string.Empty)
                         {
-                            Vibrate();
-                            await MaterialDialog.Instance.AlertAsync(getResult.ErrorMsg, "Sorry", "Got It");
+                            //call api
+
+                            //if it has a candidate number then proceed to show the result else show error
+                            var getResult = await _genericRepository.scanitem(message, inputpin, getPhone.id, GoOnline);
+
+                            // A result without a candidate number is treated as a failed verification,
+                            // and the server's ErrorMsg is shown.
+                            if (getResult.candidateNumber == null)
+                            {
+                                Vibrate();
+                                await MaterialDialog.Instance.AlertAsync(getResult.ErrorMsg, "Sorry", "Got It");
+                            }
+                            else
+                            {
+                                using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+                                {
+                                    // The handler is detached before navigating, so a further scan
+                                    // cannot push a second result page. The detach after this block is
+                                    // a repeat and has no extra effect.
+                                    ScanditService.BarcodePicker.DidScan -= OnDidScan;
+                                    await Navigation.PushAsync(new QRResultView(GoOnline, getResult, message));
+                                }
+                            }
+
                         }
                         else
                         {
-                            using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
-                            {
-                                // The handler is detached before navigating, so a further scan
-                                // cannot push a second result page. The detach after this block is
-                                // a repeat and has no extra effect.
-                                ScanditService.BarcodePicker.DidScan -= OnDidScan;
-                                await Navigation.PushAsync(new QRResultView(GoOnline, getResult, message));
-                            }
+                            Vibrate();
+                            await MaterialDialog.Instance.AlertAsync("QR Code Not Scanned", "Sorry", "Got It");
                         }
-
                     }
-                    else
+                    catch (Exception)
                     {
                         Vibrate();
-                        await MaterialDialog.Instance.AlertAsync("QR Code Not Scanned", "Sorry", "Got It");
+                        await MaterialDialog.Instance.AlertAsync("Server Unreachable", "Error", "Try-Again");
                     }
                     // This also runs on the error paths, so a failed scan needs another tap to
                     // subscribe again.

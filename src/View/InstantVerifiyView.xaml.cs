@@ -104,10 +104,9 @@ namespace BelbeVo.View
         {
             try
             {
-                // The combined test mirrors the checks below; a candidate number shorter than 10
-                // passes every specific check and falls through to the generic snackbar at the
-                // end.
-                if (string.IsNullOrEmpty(txtCadNumber.Text) || string.IsNullOrEmpty(txtPIN.Text) || txtPIN.Text.Length < 15 || txtCadNumber.Text.Length < 10 || comboExamType.SelectedIndex == -1 || comboExamYear.SelectedIndex == -1 || comboExamType.SelectedIndex == 0 || comboExamYear.SelectedIndex == 0)
+                // The combined test mirrors the checks below; a candidate number must have
+                // exactly 10 digits.
+                if (string.IsNullOrEmpty(txtCadNumber.Text) || string.IsNullOrEmpty(txtPIN.Text) || txtPIN.Text.Length < 15 || txtCadNumber.Text.Length != 10 || comboExamType.SelectedIndex == -1 || comboExamYear.SelectedIndex == -1 || comboExamType.SelectedIndex == 0 || comboExamYear.SelectedIndex == 0)
                 {
                     if (string.IsNullOrEmpty(txtCadNumber.Text))
                     {
@@ -116,6 +115,12 @@ namespace BelbeVo.View
                         return;
                     }
 
+                    if (txtCadNumber.Text.Length < 10)
+                    {
+                        Vibrate();
+                        await MaterialDialog.Instance.SnackbarAsync("Candidate Number Cannot be less than 10 digits", "Got It", 3000);
+                        return;
+                    }
                     if (txtCadNumber.Text.Length > 10)
                     {
                         Vibrate();

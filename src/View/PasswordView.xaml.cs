@@ -105,9 +105,8 @@ namespace BelbeVo.View
             }
             catch (Exception)
             {
-                // Rethrowing from an async void handler leaves the exception unobserved by the
-                // caller, so it surfaces on the UI context.
-                throw;
+                Vibrate();
+                await MaterialDialog.Instance.AlertAsync("Server Unreachable", "Error", "Try-Again");
             }
         }
 

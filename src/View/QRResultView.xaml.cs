@@ -80,10 +80,13 @@ namespace BelbeVo.View
                                
                             };
                             string inputpin = await MaterialDialog.Instance.InputAsync("PIN Required", "To continue, please enter PIN to verify from SOLSATEC", configuration: config, inputPlaceholder: "Enter PIN", confirmingText: "Submit", dismissiveText: "Cancel");
-                            // inputpin is dereferenced directly, so a null return from the dialog
-                            // lands in the catch below and shows the "not a valid certificate"
-                            // alert. Any input shorter than 15 characters is rejected before the
+                            // A null return means the dialog was cancelled, and nothing is checked.
+                            // Any input shorter than 15 characters is rejected before the
                             // network call.
+                            if (inputpin == null)
+                            {
+                                return;
+                            }
                             if (inputpin.Length < 15)
                             {
                                 Vibrate();
@@ -178,7 +181,7 @@ namespace BelbeVo.View
             catch (Exception ex)
             {
                 Vibrate();
-                await MaterialDialog.Instance.AlertAsync("The document you scanned is not a valid SOLSATEC Certificate", "Sorry", "Got It");
+                await MaterialDialog.Instance.AlertAsync("Server Unreachable", "Error", "Try-Again");
             }
         }
         /// <summary>

@@ -61,6 +61,10 @@ namespace BelbeVo.View
                             MessageTextColor = Color.FromHex("#DEFFFFFF"),
                         };
                         input = await MaterialDialog.Instance.InputAsync(title: "PIN Required", message: "To continue, please enter PIN to verify from SOLSATEC", inputText: null, inputPlaceholder: "Enter PIN", confirmingText: "Submit", dismissiveText: "Cancel", configuration: configpin);
+                        if (input == null)
+                        {
+                            return;
+                        }
                         
                         // Only a minimum length is checked, so a PIN longer than 15 characters
                         // also passes. Any character is allowed, because the Telephone input type
@@ -77,11 +81,12 @@ namespace BelbeVo.View
                             settings.EnableSymbology(Symbology.Qr, true);
                             // The handler is attached before scanning starts so the first
                             // recognized code is not missed. It is detached again inside the
-                            // main-thread callback of OnDidPinScan.
+                            // main-thread callback of OnDidPinScan. Handlers left by an abandoned
+                            // scan are detached first, so one scan runs one check.
+                            ScanditService.BarcodePicker.DidScan -= OnDidPinScan;
+                            ScanditService.BarcodePicker.DidScan -= OnDidScan;
                             ScanditService.BarcodePicker.DidScan += OnDidPinScan;
                             await ScanditService.BarcodePicker.ApplySettingsAsync(settings);
-                            // Each tap attaches the handler again, so if a scan is abandoned, a
-                            // later scan raises it more than once.
                             await ScanditService.BarcodePicker.StartScanningAsync(false);
                         }
                        
@@ -110,7 +115,7 @@ namespace BelbeVo.View
             var inputpin = input;
             var GoOnline = true;
             var getPhone = new phoneinfo();
-            using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+            using (await Device.InvokeOnMainThreadAsync(() => MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait...")))
             {
                 // First() assumes the session holds at least one new code. If it holds none, the
                 // exception escapes this async void handler.
@@ -120,28 +125,36 @@ namespace BelbeVo.View
                 // method does not await this lambda, so its loading dialog closes straight away.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    if (message != string.Empty)
+                    try
                     {
-                        using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+                        if (message != string.Empty)
                         {
-                            var getResult = await _genericRepository.scanitem(message, inputpin, getPhone.id, GoOnline);
-                            // A null candidateNumber is the only failure signal; ErrorMsg is shown
-                            // as the reason.
-                            if(getResult.candidateNumber == null)
+                            using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
                             {
-                                Vibrate();
-                                await MaterialDialog.Instance.AlertAsync(message: getResult.ErrorMsg, title: "Sorry", acceptButtonText: "Got It");
-                            }
-                            else
-                            {
-                                await Navigation.PushAsync(new QRResultView(GoOnline, getResult, message));
+                                var getResult = await _genericRepository.scanitem(message, inputpin, getPhone.id, GoOnline);
+                                // A null candidateNumber is the only failure signal; ErrorMsg is shown
+                                // as the reason.
+                                if(getResult.candidateNumber == null)
+                                {
+                                    Vibrate();
+                                    await MaterialDialog.Instance.AlertAsync(message: getResult.ErrorMsg, title: "Sorry", acceptButtonText: "Got It");
+                                }
+                                else
+                                {
+                                    await Navigation.PushAsync(new QRResultView(GoOnline, getResult, message));
+                                }
                             }
                         }
+                        else
+                        {
+                            Vibrate();
+                            await MaterialDialog.Instance.AlertAsync(message: "QR Code Not Scanned", title: "Sorry", acceptButtonText: "Got It");
+                        }
                     }
-                    else
+                    catch (Exception)
                     {
                         Vibrate();
-                        await MaterialDialog.Instance.AlertAsync(message: "QR Code Not Scanned", title: "Sorry", acceptButtonText: "Got It");
+                        await MaterialDialog.Instance.AlertAsync(message: "Server Unreachable", title: "Error", acceptButtonText: "Try-Again");
                     }
 
                     ScanditService.BarcodePicker.DidScan -= OnDidPinScan;
@@ -178,6 +191,10 @@ namespace BelbeVo.View
                         var settings = ScanditService.BarcodePicker.GetDefaultScanSettings();
                         settings.CameraPositionPreference = global::Scandit.BarcodePicker.Unified.Abstractions.CameraPosition.UserFacing;
                         settings.EnableSymbology(Symbology.Qr, true);
+                        // Handlers left by an abandoned scan are detached first, so one scan
+                        // runs one check.
+                        ScanditService.BarcodePicker.DidScan -= OnDidPinScan;
+                        ScanditService.BarcodePicker.DidScan -= OnDidScan;
                         ScanditService.BarcodePicker.DidScan += OnDidScan;
                         await ScanditService.BarcodePicker.ApplySettingsAsync(settings);
                         await ScanditService.BarcodePicker.StartScanningAsync(false);
@@ -206,39 +223,47 @@ namespace BelbeVo.View
             var GoOnline = false;
             var getPhone = new phoneinfo();
 
-            using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+            using (await Device.InvokeOnMainThreadAsync(() => MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait...")))
             {
                 message = session.NewlyRecognizedCodes.First().Data;
                 session.StopScanning();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    if (message != string.Empty)
+                    try
                     {
-                        using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+                        if (message != string.Empty)
                         {
-                            var getResult = await _genericRepository.scanitem(message, inputpin, getPhone.id, GoOnline);
-                            if (getResult.candidateNumber == null)
+                            using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
                             {
-                                Vibrate();
-                                await MaterialDialog.Instance.AlertAsync(message: getResult.ErrorMsg, title: "Sorry", acceptButtonText: "Got It");
-                            }
-                            else
-                            {
-                                using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+                                var getResult = await _genericRepository.scanitem(message, inputpin, getPhone.id, GoOnline);
+                                if (getResult.candidateNumber == null)
                                 {
-                                    // The handler is detached before navigating, so a scan
-                                    // arriving during the push is not handled. The unconditional
-                                    // detach below then has nothing left to remove on this path.
-                                    ScanditService.BarcodePicker.DidScan -= OnDidScan;
-                                    await Navigation.PushAsync(new QRResultView(GoOnline, getResult, message));
+                                    Vibrate();
+                                    await MaterialDialog.Instance.AlertAsync(message: getResult.ErrorMsg, title: "Sorry", acceptButtonText: "Got It");
+                                }
+                                else
+                                {
+                                    using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
+                                    {
+                                        // The handler is detached before navigating, so a scan
+                                        // arriving during the push is not handled. The unconditional
+                                        // detach below then has nothing left to remove on this path.
+                                        ScanditService.BarcodePicker.DidScan -= OnDidScan;
+                                        await Navigation.PushAsync(new QRResultView(GoOnline, getResult, message));
+                                    }
                                 }
                             }
                         }
+                        else
+                        {
+                            Vibrate();
+                            await MaterialDialog.Instance.AlertAsync(message: "QR Code Not Scanned", title: "Sorry", acceptButtonText: "Got It");
+                        }
                     }
-                    else
+                    catch (Exception)
                     {
                         Vibrate();
-                        await MaterialDialog.Instance.AlertAsync(message: "QR Code Not Scanned", title: "Sorry", acceptButtonText: "Got It");
+                        await MaterialDialog.Instance.AlertAsync(message: "Server Unreachable", title: "Error", acceptButtonText: "Try-Again");
                     }
 
                     ScanditService.BarcodePicker.DidScan -= OnDidScan;

@@ -116,12 +116,18 @@ namespace BelbeVo.Tests
         {
             using var user = new User();
             user.SignIn("INSTITUTION ACCT.", "kingscollege", "Kings2024");
+            user.Tap("image: qrcode.png");
             Assert.Contains("the camera is open", user.Tap("image: qrcode.png"));
             var screen = user.Scan(BelloQr);
             Assert.Contains("CERTIFICATE RESULT", screen);
             Assert.Contains("5120204017", screen);
             Assert.Contains("| BIOLOGY | B2 |", screen);
             Assert.DoesNotContain("the camera is open", screen);
+            Assert.Contains("Dashboard", user.Back());
+
+            user.Tap("image: qrcode.png");
+            user.StopServer();
+            Assert.Contains("Server Unreachable", user.Scan(BelloQr));
         }
 
         [Fact]
@@ -134,6 +140,10 @@ namespace BelbeVo.Tests
             var screen = user.Tap("(Do you want to verify from SOLSATEC?)");
             Assert.Contains("VERIFIED SERVER RESULT", screen);
             Assert.Contains("| ENGLISH LANGUAGE | B2 |", screen);
+
+            user.Back();
+            user.StopServer();
+            Assert.Contains("Server Unreachable", user.Tap("(Do you want to verify from SOLSATEC?)"));
         }
 
         [Fact]
@@ -144,6 +154,8 @@ namespace BelbeVo.Tests
             user.Tap("image: qrcode.png");
             user.Scan(AdaQr);
             Assert.Contains("PIN Required", user.Tap("(Do you want to verify from SOLSATEC?)"));
+            Assert.Contains("(Do you want to verify from SOLSATEC?)", user.Tap("(Cancel)"));
+            user.Tap("(Do you want to verify from SOLSATEC?)");
             user.Type("Enter PIN:", "739104826351947");
             var screen = user.Tap("(Submit)");
             Assert.Contains("VERIFIED SERVER RESULT", screen);
@@ -229,9 +241,15 @@ namespace BelbeVo.Tests
             using var user = new User();
             user.Tap("SCAN CERTIFICATE");
             user.Tap("image: qrcode.png");
+            user.Tap("image: qrcode.png");
             var screen = user.Scan(AdaQr);
             Assert.Contains("CERTIFICATE RESULT", screen);
             Assert.Contains("(Do you want to verify from SOLSATEC?)", screen);
+            Assert.Contains("SCAN QR", user.Back());
+
+            user.Tap("image: qrcode.png");
+            user.StopServer();
+            Assert.Contains("Server Unreachable", user.Scan(AdaQr));
         }
 
         [Fact]
@@ -241,10 +259,14 @@ namespace BelbeVo.Tests
             user.Tap("SCAN CERTIFICATE");
             user.Tap("(Verify from SOLSATEC)");
             user.Type("Enter PIN:", "105938274619384");
+            user.Tap("(Submit)");
+            user.Tap("(Verify from SOLSATEC)");
+            user.Type("Enter PIN:", "105938274619384");
             Assert.Contains("the camera is open", user.Tap("(Submit)"));
             var screen = user.Scan(BelloQr);
             Assert.Contains("VERIFIED SERVER RESULT", screen);
             Assert.DoesNotContain("(Do you want to verify from SOLSATEC?)", screen);
+            Assert.Contains("SCAN QR", user.Back());
         }
 
         [Fact]

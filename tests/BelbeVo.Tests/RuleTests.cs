@@ -22,6 +22,7 @@ namespace BelbeVo.Tests
         [Theory]
         [InlineData("", new[] { "" })]
         [InlineData("Line one.Line two", new[] { "Line one", "Line two" })]
+        [InlineData("One line only", new[] { "One line only", "" })]
         [InlineData("A.B.C.D", new[] { "A", "B", "C", "D" })]
         public void CandidateInfo_SplitsIntoLines(string info, string[] lines)
         {
@@ -68,9 +69,16 @@ namespace BelbeVo.Tests
         {
             using var user = new User();
             user.Tap("INSTANT VERIFICATION");
-            user.Type("Candidate Number:", "4250101001");
+            user.Type("Candidate Number:", "425010100");
             user.Pick("Select Exam Type:", "MAY/JUNE");
             user.Pick("Select Exam Year:", "2022");
+            user.Type("PIN", "482615937204851");
+            Assert.Contains("Candidate Number Cannot be less than 10 digits", user.Tap("(Verify Result)"));
+            user.Tap("(Got It)");
+            user.Type("Candidate Number:", "42501010011");
+            Assert.Contains("Candidate Number Cannot be greater than 10 digits", user.Tap("(Verify Result)"));
+            user.Tap("(Got It)");
+            user.Type("Candidate Number:", "4250101001");
             user.Type("PIN", "48261593720");
             Assert.Contains("PIN Cannot be less than 15 digits", user.Tap("(Verify Result)"));
             user.Tap("(Got It)");
@@ -106,6 +114,10 @@ namespace BelbeVo.Tests
             user.Type("New Password:", "Kings2030");
             user.Type("Confirm Password:", "Kings2031");
             Assert.Contains("New Password and Confirm Password does'nt Match", user.Tap("(Submit)"));
+            user.Tap("(Got It)");
+            user.Type("Confirm Password:", "Kings2030");
+            user.StopServer();
+            Assert.Contains("Server Unreachable", user.Tap("(Submit)"));
         }
 
         [Fact]

@@ -99,6 +99,15 @@ namespace BelbeVo.Tests
             return Tap("(Verify Result)");
         }
 
+        /// <summary>
+        /// The server goes down: the app's calls find nothing listening. Stopped off the UI
+        /// context, which nothing runs while this waits.
+        /// </summary>
+        public void StopServer()
+        {
+            System.Threading.Tasks.Task.Run(() => _api.StopAsync()).GetAwaiter().GetResult();
+        }
+
         public string Get(string path)
         {
             return new HttpClient().GetStringAsync(ApiUrl + path).GetAwaiter().GetResult();
