@@ -12,6 +12,7 @@ using XF.Material.Forms.UI.Dialogs;
 using XF.Material.Forms.UI.Dialogs.Configurations;
 using Plugin.Connectivity;
 using XF.Material.Forms.UI;
+using Syncfusion.SfDataGrid.XForms;
 
 namespace BelbeVo.View
 {
@@ -60,7 +61,7 @@ namespace BelbeVo.View
             {
                 // With no saved access token the PIN path is taken; with a token the login-based
                 // lookup below is used and no PIN is asked for.
-                if (string.IsNullOrWhiteSpace(global::BelbeVo.Repository.Settings.AccessToken))
+                if (string.IsNullOrWhiteSpace(Settings.AccessToken))
                 {
                     if (CrossConnectivity.Current.IsConnected)
                     {
@@ -68,8 +69,8 @@ namespace BelbeVo.View
                         // disposed only after the lookup and navigation finish.
                         using (await MaterialDialog.Instance.LoadingDialogAsync("Please wait..."))
                         {
-                            global::XF.Material.Forms.UI.Dialogs.Configurations.MaterialInputDialogConfiguration config = new global::XF.Material.Forms.UI.Dialogs.Configurations.MaterialInputDialogConfiguration {
-                                InputType = global::XF.Material.Forms.UI.MaterialTextFieldInputType.Numeric,
+                            var config = new MaterialInputDialogConfiguration {
+                                InputType = MaterialTextFieldInputType.Numeric,
                                 CornerRadius = 8,
                                 BackgroundColor = Color.FromHex("#2c3e50"),
                                 InputTextColor = Color.White,
@@ -215,13 +216,13 @@ namespace BelbeVo.View
         /// Row styling for the subject grid: odd rows get AliceBlue, the resize indicator is blue
         /// and the header border is red. Grid lines keep the library default.
         /// </summary>
-        public class CustomStyle : global::Syncfusion.SfDataGrid.XForms.DataGridStyle
+        public class CustomStyle : DataGridStyle
         {
             public CustomStyle()
             {
 
             }
-            public override global::Syncfusion.SfDataGrid.XForms.GridLinesVisibility GetGridLinesVisibility()
+            public override GridLinesVisibility GetGridLinesVisibility()
             {
                 return base.GetGridLinesVisibility();
             }

@@ -77,7 +77,7 @@ namespace BelbeVo.View
                         }else
                         {
                             var settings = ScanditService.BarcodePicker.GetDefaultScanSettings();
-                            settings.CameraPositionPreference = global::Scandit.BarcodePicker.Unified.Abstractions.CameraPosition.UserFacing;
+                            settings.CameraPositionPreference = CameraPosition.UserFacing;
                             settings.EnableSymbology(Symbology.Qr, true);
                             // The handler is attached before scanning starts so the first
                             // recognized code is not missed. It is detached again inside the
@@ -189,7 +189,7 @@ namespace BelbeVo.View
                     using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
                     {
                         var settings = ScanditService.BarcodePicker.GetDefaultScanSettings();
-                        settings.CameraPositionPreference = global::Scandit.BarcodePicker.Unified.Abstractions.CameraPosition.UserFacing;
+                        settings.CameraPositionPreference = CameraPosition.UserFacing;
                         settings.EnableSymbology(Symbology.Qr, true);
                         // Handlers left by an abandoned scan are detached first, so one scan
                         // runs one check.
