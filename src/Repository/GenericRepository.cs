@@ -309,8 +309,8 @@ namespace BelbeVo.Repository
 
                 try
                 {
-                 string SolsatecMobileApiUrl1 = Models.Base.SolsatecMobileApiUrl + "api/checkdetails/CheckSubscription/";
-                    string url = SolsatecMobileApiUrl1 + clientSessionId;
+                 string SolsatecMobileApiUrl = Models.Base.SolsatecMobileApiUrl + "api/checkdetails/CheckSubscription/";
+                    string url = SolsatecMobileApiUrl + clientSessionId;
                     HttpClient httpclient = new HttpClient();
                     httpclient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", Settings.AccessToken);
 
@@ -913,7 +913,7 @@ namespace BelbeVo.Repository
         }
 
 
-        public async Task<string> generatetoken(string user, string sidmach)
+        public async Task<string> generatetoken(string user, string password)
         {
             try
             {
