@@ -16,14 +16,14 @@ namespace BelbeVo.View
             // items throws.
             var name = data[0];
             var dateofBirth = data[1];
-            var sexM = data[2];
-            var centrer = data[3];
+            var gender = data[2];
+            var centre = data[3];
 
             Title = name.Value;
             Name.Text = name.Value;
             dob.Text = dateofBirth.Value;
-            sex.Text = sexM.Value;
-            center.Text = centrer.Value;
+            sex.Text = gender.Value;
+            center.Text = centre.Value;
             // The popup close is started but not awaited, so the constructor returns before it
             // finishes.
             Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync().GetAwaiter();

@@ -57,18 +57,18 @@ namespace BelbeVo.View
                 {
                     using (await MaterialDialog.Instance.LoadingDialogAsync(message: "Please wait..."))
                     {
-                        var _exajmTex = await this._genericRepository.GetExamType();
-                        foreach (var iten in _exajmTex)
+                        var examTypes = await this._genericRepository.GetExamType();
+                        foreach (var item in examTypes)
                         {
-                            this.ExamType.Add(iten);
+                            this.ExamType.Add(item);
                         }
                         // The combo shows only txt values, in the same order as ExamType. The val
                         // for a selection is recovered by text in ComboExamType_SelectionChanged.
                         comboExamType.ComboBoxSource = this.ExamType.Select(v => v.txt).ToList<string>();
-                        var _exajmYear = await this._genericRepository.GetDateYear();
-                        foreach (var iten in _exajmYear)
+                        var examYears = await this._genericRepository.GetDateYear();
+                        foreach (var item in examYears)
                         {
-                            this.ExamYear.Add(iten);
+                            this.ExamYear.Add(item);
                         }
                         // Years come from a second request made after exam types are loaded. A
                         // failure there leaves the types filled but the years empty.
@@ -146,8 +146,8 @@ namespace BelbeVo.View
                         // If no entry matched the chosen text, they stay null and Convert.ToInt32
                         // turns that into 0. A non-numeric val throws and lands in the catch
                         // below.
-                        var m = Convert.ToInt32(examyearp);
-                        var n = Convert.ToInt32(examtypep);
+                        var examYear = Convert.ToInt32(examyearp);
+                        var examType = Convert.ToInt32(examtypep);
 
                         if (this._IsAdmin == true)
                         {
@@ -157,7 +157,7 @@ namespace BelbeVo.View
                                 // Guid.Parse throws if Settings.clientSessionId is not a GUID.
                                 // That exception is reported as "Unable to get Candidate result",
                                 // not as a session problem.
-                                var result = await _genericRepository.CheckResult(txtcadnum.Text, m, n, comboExamType.SelectedItem.ToString(), Guid.Parse(Settings.clientSessionId));
+                                var result = await _genericRepository.CheckResult(txtcadnum.Text, examYear, examType, comboExamType.SelectedItem.ToString(), Guid.Parse(Settings.clientSessionId));
                                 // A null result and a result carrying ErrorMsg are separate
                                 // outcomes. Only a non-null result with no ErrorMsg opens the
                                 // result page.
@@ -195,7 +195,7 @@ namespace BelbeVo.View
                                 // This is the same flow as the admin branch but with the
                                 // individual endpoint. Both take the typed number, the numeric
                                 // year and type, the exam type's display text, and the session id.
-                                var result = await _genericRepository.CheckResultIndividual(txtcadnum.Text, m, n, comboExamType.SelectedItem.ToString(), Guid.Parse(Settings.clientSessionId));
+                                var result = await _genericRepository.CheckResultIndividual(txtcadnum.Text, examYear, examType, comboExamType.SelectedItem.ToString(), Guid.Parse(Settings.clientSessionId));
                                 if (result == null)
                                 {
                                     this.Vibrate();
@@ -303,19 +303,19 @@ namespace BelbeVo.View
 
         private void ComboExamType_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
-            var ft = comboExamType.SelectedItem.ToString();
+            var type = comboExamType.SelectedItem.ToString();
             // SingleOrDefault throws if two entries share the same txt and gives null if none
             // match. Display texts therefore need to be unique for the lookup to work.
-            examtypep = this.ExamType.Where(c => c.txt == ft)
+            examtypep = this.ExamType.Where(c => c.txt == type)
                       .Select(x => x.val).SingleOrDefault();
         }
 
         private void ComboExamYear_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
-            var ft = comboExamYear.SelectedItem.ToString();
+            var year = comboExamYear.SelectedItem.ToString();
             // The same rule applies here: the year texts must be unique. The chosen text is mapped
             // back to its val, which is later parsed as an integer.
-            examyearp = this.ExamYear.Where(c => c.txt == ft)
+            examyearp = this.ExamYear.Where(c => c.txt == year)
                       .Select(x => x.val).SingleOrDefault();
         }
         #endregion

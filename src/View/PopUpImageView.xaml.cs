@@ -20,8 +20,8 @@ namespace BelbeVo.View
             popImage.Source = imageUrl;
             // Takes the first entry as the displayed name, so an empty list throws here; the name
             // comes from that entry's Value.
-            PersonalInfo bioney = data[0];
-            Name.Text = bioney.Value;
+            PersonalInfo name = data[0];
+            Name.Text = name.Value;
         }
         async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {

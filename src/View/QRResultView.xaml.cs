@@ -113,20 +113,20 @@ namespace BelbeVo.View
                                 // the loading dialog closes when the using block ends.
                                 if (result != string.Empty)
                                 {
-                                    ScanResultInfo check1 = await _genericRepository.scanitem(result, inputpin, getPhone.id, GoOnline);
+                                    ScanResultInfo getResult = await _genericRepository.scanitem(result, inputpin, getPhone.id, GoOnline);
                                     // A missing candidate number marks a failed lookup, and
                                     // ErrorMsg then carries the text shown to the user.
-                                    if (check1.candidateNumber == null)
+                                    if (getResult.candidateNumber == null)
                                     {
                                         Vibrate();
-                                        await MaterialDialog.Instance.AlertAsync(check1.ErrorMsg, "Sorry", "Got It");
+                                        await MaterialDialog.Instance.AlertAsync(getResult.ErrorMsg, "Sorry", "Got It");
                                     }
                                     else
                                     {
                                         // Pushes a new page marked as a server result. Its verify
                                         // frame is hidden, so that page cannot start another
                                         // verification.
-                                        await Navigation.PushAsync(new QRResultView(GoOnline, check1, result));
+                                        await Navigation.PushAsync(new QRResultView(GoOnline, getResult, result));
                                     }
                                 }
                             }
@@ -157,15 +157,15 @@ namespace BelbeVo.View
                             }
                             if (result != string.Empty)
                             {
-                                ScanResultInfo check1 = await _genericRepository.scanaccessByLogin(result, getPhone.id, GoOnline);
-                                if (check1.candidateNumber == null)
+                                ScanResultInfo getResult = await _genericRepository.scanaccessByLogin(result, getPhone.id, GoOnline);
+                                if (getResult.candidateNumber == null)
                                 {
                                     Vibrate();
-                                    await MaterialDialog.Instance.AlertAsync(check1.ErrorMsg, "Sorry", "Got It");
+                                    await MaterialDialog.Instance.AlertAsync(getResult.ErrorMsg, "Sorry", "Got It");
                                 }
                                 else
                                 {
-                                    await Navigation.PushAsync(new QRResultView(GoOnline, check1, result));
+                                    await Navigation.PushAsync(new QRResultView(GoOnline, getResult, result));
                                 }
                             }
                         }
