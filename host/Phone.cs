@@ -222,11 +222,13 @@ namespace BelbeVo.Host
                 var button = new Button { Text = text };
                 button.Clicked += (sender, e) =>
                 {
-                    PopupNavigation.Instance.RemovePageAsync(popup);
                     args.SetResult(result);
+                    PopupNavigation.Instance.RemovePageAsync(popup);
                 };
                 layout.Children.Add(button);
             }
+            // Back closes an alert as its cancel would.
+            popup.Disappearing += (sender, e) => args.Result.TrySetResult(false);
             popup.Content = layout;
             PopupNavigation.Instance.PushAsync(popup);
         }
